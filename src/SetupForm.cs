@@ -47,6 +47,7 @@ namespace DriverMateSetup
                 if (uninstall)
                 {
                     Registry.LocalMachine.DeleteSubKeyTree(Program.UninstallKey);
+                    if (Application.StartupPath == d) File.Move(Application.ExecutablePath, Path.GetTempPath() + Guid.NewGuid());
                     Directory.Delete(d, true);
                 }
                 else
