@@ -1,5 +1,5 @@
 #!/bin/bash
-# Runs the setup in a temp folder with its own registry.
+# Runs each job in a temp folder with its own registry.
 root=$PWD p=0 f=0
 cd "$(mktemp -d)"; export MONO_REGISTRY_PATH=$PWD/reg
 check() { if eval "$2"; then p=$((p+1)); else f=$((f+1)); echo "FAIL: $1"; fi; }
