@@ -40,13 +40,13 @@ namespace DriverMateSetup
             string presetKey = "";
             foreach (string a in args)
             {
-                string x = a.TrimStart('/', '-');
-                string xl = x.ToLowerInvariant();
-                if (xl == "s" || xl == "silent" || xl == "quiet" || xl == "q") silent = true;
-                else if (xl == "uninstall" || xl == "u" || xl == "remove") uninstall = true;
-                else if (xl == "uishot") shot = true;
-                else if (xl.StartsWith("key:")) presetKey = DriverMate.License.Normalize(x.Substring(4));
-                else if (xl.StartsWith("key=")) presetKey = DriverMate.License.Normalize(x.Substring(4));
+                string opt = a.TrimStart('/', '-');
+                string name = opt.ToLowerInvariant();
+                if (name == "s" || name == "silent" || name == "quiet" || name == "q") silent = true;
+                else if (name == "uninstall" || name == "u" || name == "remove") uninstall = true;
+                else if (name == "uishot") shot = true;
+                else if (name.StartsWith("key:")) presetKey = DriverMate.License.Normalize(opt.Substring(4));
+                else if (name.StartsWith("key=")) presetKey = DriverMate.License.Normalize(opt.Substring(4));
             }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
